@@ -296,7 +296,7 @@ namespace Sage.Messaging
       try
       {
         string singleResponse = targetProxy.InvokeTarget(xmlMessageTypeDescriptor, argForTarget);
-        if (MessageResponseCollection.IsMessageResponseCollection(singleResponse))
+        if (MessageResponse.IsMessageResponseCollection(singleResponse))
         {
           ((IMessageResponses2)msgResponses).Merge(new MessageResponseCollection(singleResponse));
         }

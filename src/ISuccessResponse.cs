@@ -1,0 +1,10 @@
+/*
+ * A successful message response.
+ */
+namespace Sage.Messaging
+{
+	public interface ISuccessResponse
+	{
+		string TargetId { get; }
+	}
+}

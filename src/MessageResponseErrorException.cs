@@ -1,0 +1,14 @@
+/*
+ * Thrown when a collection of message responses holds an error response.
+ */
+using System;
+
+namespace Sage.Messaging
+{
+	public class MessageResponseErrorException : MessagingBaseException
+	{
+		public MessageResponseErrorException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * Thrown when a message response lacks an element or attribute it must have.
+ */
+using System;
+
+namespace Sage.Messaging
+{
+	public class MessageResponseParseException : MessagingBaseException
+	{
+		public MessageResponseParseException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * Thrown when a message type descriptor is ill-formed or read out of bounds.
+ */
+using System;
+
+namespace Sage.Messaging
+{
+	public class MessageTypeDescriptorParseException : MessagingBaseException
+	{
+		public MessageTypeDescriptorParseException(string message) : base(message)
+		{
+		}
+	}
+}
