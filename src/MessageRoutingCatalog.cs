@@ -433,8 +433,9 @@ namespace Sage.Messaging
             {
                 if (_catalogDoc == null)
                 {
+                    String xml = Xml;
                     _catalogDoc = new XmlDocument();
-                    _catalogDoc.LoadXml(Xml);
+                    _catalogDoc.LoadXml(xml);
                 }
                 return _catalogDoc;
             }

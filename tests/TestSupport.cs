@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -61,6 +65,38 @@ namespace Sage.Messaging.Tests
 		public void ReceiveMessage(string xmlTypeDescriptor, object arg)
 		{
 			throw new InvalidOperationException("target failed");
+		}
+	}
+
+	/// <summary>A .NET Remoting TCP server channel on 127.0.0.1, on a port the system picks.</summary>
+	public sealed class RemotingServer : IDisposable
+	{
+		private readonly TcpServerChannel _channel;
+		private readonly ArrayList _published = new ArrayList();
+
+		public RemotingServer()
+		{
+			IDictionary properties = new Hashtable();
+			properties["name"] = "test-server-" + Guid.NewGuid().ToString("N");
+			properties["port"] = 0;
+			properties["bindTo"] = "127.0.0.1";
+			properties["machineName"] = "127.0.0.1";
+			_channel = new TcpServerChannel(properties, null);
+			ChannelServices.RegisterChannel(_channel, false);
+		}
+
+		public string Publish(MarshalByRefObject obj, string objectUri)
+		{
+			RemotingServices.Marshal(obj, objectUri);
+			_published.Add(obj);
+			return _channel.GetChannelUri() + "/" + objectUri;
+		}
+
+		public void Dispose()
+		{
+			foreach (MarshalByRefObject obj in _published)
+				RemotingServices.Disconnect(obj);
+			ChannelServices.UnregisterChannel(_channel);
 		}
 	}
 }
