@@ -248,6 +248,8 @@ namespace Sage.Messaging
 		internal CachedTargetProxy(object target)
 		{
 			_cachedTarget = target;
+			// a live target runs in this process: managed and (by default) local, so no channel to unregister
+			TargetTypeInfo.ExecutionEnvironment = "managed";
 		}
 
 		/////////////////////////////////////////////////////////////////////////////

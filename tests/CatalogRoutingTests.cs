@@ -184,8 +184,12 @@ namespace Sage.Messaging.Tests
 	}
 
 	/// <summary>The caller's target factory that TargetFactories/TestTargetFactories.xml names.</summary>
-	public class TestTargetFactory : IMessageTargetFactory
+	public class TestTargetFactory : IMessageTargetFactory, IDisposable
 	{
+		public static int Disposed;
+
+		public void Dispose() { Disposed++; }
+
 		public object Create(IRoutingCatalogTarget catTarget, string msgTypeDescriptor, object arg)
 		{
 			return new EchoTarget();
