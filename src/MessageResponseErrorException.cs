@@ -1,8 +1,6 @@
 /*
  * Thrown when a collection of message responses holds an error response.
  */
-using System;
-
 namespace Sage.Messaging
 {
 	public class MessageResponseErrorException : MessagingBaseException

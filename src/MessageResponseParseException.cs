@@ -1,8 +1,6 @@
 /*
  * Thrown when a message response lacks an element or attribute it must have.
  */
-using System;
-
 namespace Sage.Messaging
 {
 	public class MessageResponseParseException : MessagingBaseException

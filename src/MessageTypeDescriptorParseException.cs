@@ -1,8 +1,6 @@
 /*
  * Thrown when a message type descriptor is ill-formed or read out of bounds.
  */
-using System;
-
 namespace Sage.Messaging
 {
 	public class MessageTypeDescriptorParseException : MessagingBaseException
