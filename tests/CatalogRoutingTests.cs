@@ -21,8 +21,8 @@ namespace Sage.Messaging.Tests
 				MessageResponseCollection responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job1"), "hello"));
 
 				Assert.Equal(2, responses.Count);
-				SuccessResponse echo = (SuccessResponse)responses.Successes.Find("Echo");
-				Assert.Equal("hello", ((ReturnParam)((ReturnParams)echo.ReturnParams).Find("Echo")).Value);
+				Assert.NotNull(responses.Successes.Find("Echo"));
+				Assert.Equal("hello", EchoTarget.EchoedBy(responses, "Echo"));
 				Assert.Contains("target failed", responses.Errors.Find("Thrower").Message);
 			}
 		}
@@ -162,7 +162,7 @@ namespace Sage.Messaging.Tests
 
 				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job8"), "made"));
 
-				Assert.Equal("made", ((ReturnParam)((ReturnParams)((SuccessResponse)responses.Find("Made")).ReturnParams).Find("Echo")).Value);
+				Assert.Equal("made", EchoTarget.EchoedBy(responses, "Made"));
 			}
 		}
 

@@ -60,7 +60,7 @@ namespace Sage.Messaging.Tests
 
 					IMessageResponses responses = new MessageResponseCollection(proxy.SendMessage(Catalogs.Descriptor("Job11"), "over the wire"));
 
-					Assert.Equal("over the wire", ((ReturnParam)((ReturnParams)((SuccessResponse)responses.Find("Echo")).ReturnParams).Find("Echo")).Value);
+					Assert.Equal("over the wire", EchoTarget.EchoedBy(responses, "Echo"));
 				}
 				finally
 				{

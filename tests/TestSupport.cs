@@ -54,6 +54,12 @@ namespace Sage.Messaging.Tests
 	/// <summary>Answers with a response that returns the argument it was given.</summary>
 	public class EchoTarget : IMessageTargetWithReturn
 	{
+		/// <summary>The argument that the given target's echo response returned.</summary>
+		public static string EchoedBy(IMessageResponses responses, string targetId)
+		{
+			return ((ReturnParam)((ReturnParams)((SuccessResponse)responses.Find(targetId)).ReturnParams).Find("Echo")).Value;
+		}
+
 		public string ReceiveMessage(string xmlTypeDescriptor, object arg)
 		{
 			return string.Format("<MessageResponse TargetId='' Status='succeeded'><ReturnParams><ReturnParam Name='Echo' Type='string'>{0}</ReturnParam></ReturnParams></MessageResponse>", arg);
