@@ -11,18 +11,18 @@ namespace Sage.LinkedSourceCodeFiles
 {
 	internal static class CryptoSerializer
 	{
-		public static string DecryptBinaryFileToString (string fileName, CryptoAlgorithm algorithm, byte[] key, byte[] iv)
+		public static string DecryptBinaryFileToString(string fileName, CryptoAlgorithm algorithm, byte[] key, byte[] iv)
 		{
-			using (SymmetricAlgorithm crypto = SymmetricAlgorithm.Create (AlgorithmName (algorithm)))
-			using (ICryptoTransform decryptor = crypto.CreateDecryptor (key, iv))
-			using (CryptoStream stream = new CryptoStream (new MemoryStream (File.ReadAllBytes (fileName)), decryptor, CryptoStreamMode.Read))
-			using (StreamReader reader = new StreamReader (stream, Encoding.UTF8))
+			using (SymmetricAlgorithm crypto = SymmetricAlgorithm.Create(AlgorithmName(algorithm)))
+			using (ICryptoTransform decryptor = crypto.CreateDecryptor(key, iv))
+			using (CryptoStream stream = new CryptoStream(new MemoryStream(File.ReadAllBytes(fileName)), decryptor, CryptoStreamMode.Read))
+			using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
 			{
-				return reader.ReadToEnd ();
+				return reader.ReadToEnd();
 			}
 		}
 
-		private static string AlgorithmName (CryptoAlgorithm algorithm)
+		private static string AlgorithmName(CryptoAlgorithm algorithm)
 		{
 			switch (algorithm)
 			{
@@ -30,7 +30,7 @@ namespace Sage.LinkedSourceCodeFiles
 				case CryptoAlgorithm.RC2: return CryptoAlgorithmName.RC2;
 				case CryptoAlgorithm.Rijndael: return CryptoAlgorithmName.Rijndael;
 				case CryptoAlgorithm.TripleDES: return CryptoAlgorithmName.TripleDES;
-				default: throw new ArgumentOutOfRangeException ("algorithm");
+				default: throw new ArgumentOutOfRangeException("algorithm");
 			}
 		}
 	}
