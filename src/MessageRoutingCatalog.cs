@@ -134,13 +134,14 @@ namespace Sage.Messaging
 
         /// <summary>
         /// WriteRaw writes the Xml string unchanged, including the declaration that the Xml getter
-        /// prepends when it serializes from the object model; reading Xml here may itself load the
-        /// catalog file first.
+        /// prepends when it serializes from the object model; Xml, which may itself load the
+        /// catalog file, is read before the writer opens and truncates the file.
         /// </summary>
         void IRoutingCatalogPersist.Save()
         {
+            String xml = Xml;
             XmlTextWriter xtw = new XmlTextWriter(FileName, Encoding.UTF8);
-            xtw.WriteRaw(Xml);
+            xtw.WriteRaw(xml);
             xtw.Close();
         }
 
@@ -149,8 +150,9 @@ namespace Sage.Messaging
         /// </summary>
         void IRoutingCatalogPersist.SaveTo(String fileName)
         {
+            String xml = Xml;
             XmlTextWriter xtw = new XmlTextWriter(fileName, Encoding.UTF8);
-            xtw.WriteRaw(Xml);
+            xtw.WriteRaw(xml);
             xtw.Close();
         }
 
@@ -442,8 +444,9 @@ namespace Sage.Messaging
         }
 
         /// <summary>
-        /// On first access, builds the object model from the held text. Every get and set then
-        /// clears the text and the parsed document, which makes the model authoritative. As a
+        /// On first access, builds the object model from the held text, loading the catalog file
+        /// first when no text is held. Every get and set then clears the text and the parsed
+        /// document, which makes the model authoritative. As a
         /// result, edits made through the returned collection appear in the next Xml read and,
         /// because CatalogDoc is re-parsed from that Xml, in the next routing query.
         /// </summary>
@@ -454,16 +457,17 @@ namespace Sage.Messaging
                 if (_catalogMessages == null)
                 {
                     // When no text is held, for example after the default constructor with no
-                    // prior Load or Xml read, the model starts empty and the catalog file is not
-                    // consulted.
-                    if ((_catalogXml == null) ||
-                        (String.Empty == _catalogXml))
+                    // prior Load or Xml read, Xml loads the catalog file first; the model starts
+                    // empty only when that file is empty.
+                    String xml = Xml;
+                    if ((xml == null) ||
+                        (String.Empty == xml))
                     {
                         _catalogMessages = new RoutingCatalogMessages();
                     }
                     else
                     {
-                        _catalogMessages = new RoutingCatalogMessages(_catalogXml);
+                        _catalogMessages = new RoutingCatalogMessages(xml);
                     }
                 }
                 _catalogXml = null;

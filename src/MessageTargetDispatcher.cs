@@ -125,6 +125,10 @@ namespace Sage.Messaging
         /// </summary>
         public void RegisterMessageTargetDelegate(String msgId, Object delegateImplementor, String methodName)
         {
+            MessageHandler msgDel =
+                (MessageHandler)Delegate.CreateDelegate(
+                    typeof (MessageHandler), delegateImplementor, methodName);
+
             MessageTargetDelegator msgTargetDel = new MessageTargetDelegator(msgId);
 
             // 1) tell the message board that a new target is going to be present so it can 
@@ -132,9 +136,6 @@ namespace Sage.Messaging
             _channel.TargetCache.AddRunningTarget(msgId, msgTargetDel);
 
             // 2) wire up the delegate based target to the requested delegate on the delegating object 
-            MessageHandler msgDel =
-                (MessageHandler)Delegate.CreateDelegate(
-                    typeof (MessageHandler), delegateImplementor, methodName);
             msgTargetDel.MessageRecieved += msgDel;
 
             // 3) save things up for cleaning-up when done

@@ -33,7 +33,7 @@ namespace Sage.Messaging
 		{
 			get
 			{
-				if (string.Empty == _msgId)
+				if (_msgId == null || string.Empty == _msgId)
 					throw new MessageTypeDescriptorParseException(Strings.CannotFindMessageIdInMessageTypeDescriptor);
 				return _msgId;
 			}
@@ -136,7 +136,7 @@ namespace Sage.Messaging
 				FormatXml("OriginationTime='{0}' ", OriginationTime, ref sb);
 				FormatXml("SentTime='{0}' ", SentTime, ref sb);
 				foreach (string key in _extendedAttributes.Keys)
-					FormatXml(string.Format("{0}='{{0}}' ", key), _extendedAttributes[key], ref sb);
+					FormatXml(string.Format("{0}='{{0}}' ", key), Sage.Xml.XmlStringEscape.Escape(_extendedAttributes[key]), ref sb);
 				if (ExtendedXml == null || ExtendedXml == string.Empty)
 					sb.Append("/>");
 				else
@@ -193,7 +193,7 @@ namespace Sage.Messaging
 						this.SentTime = attr.Value;
 						break;
 					default:
-						_extendedAttributes.Add(attr.Name, attr.Value);
+						_extendedAttributes[attr.Name] = attr.Value;
 						break;
 				}
 			}
@@ -227,7 +227,7 @@ namespace Sage.Messaging
 		/// <summary>
 		/// Keeps track of extended attributes.
 		/// </summary>
-		private StringDictionary _extendedAttributes = new StringDictionary();
+		private NameValueCollection _extendedAttributes = new NameValueCollection();
 
 		// the following are property members
 		private string _msgId;

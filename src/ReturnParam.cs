@@ -113,7 +113,7 @@ namespace Sage.Messaging
 				else
 				{
 					Name = it.Current.GetAttribute("Name", string.Empty);
-					Value = it.Current.Value;
+					Value = it.Current.InnerXml;
 					Type = it.Current.GetAttribute("Type", string.Empty);
 				}
 			}

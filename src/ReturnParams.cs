@@ -98,7 +98,7 @@ namespace Sage.Messaging
 					_returnParams.Add(
 								new ReturnParam(
 											it.Current.GetAttribute("Name", string.Empty), 
-											it.Current.Value, 
+											it.Current.InnerXml, 
 											it.Current.GetAttribute("Type", string.Empty)));
 				}
 			}

@@ -42,11 +42,14 @@ namespace Sage.Messaging
 			ExecutionEnvironment = msgTargetNode.GetAttribute("ExecutionEnvironment");
 			QualifiedTypeName = msgTargetNode.GetAttribute("QualifiedTypeName");
 			Assembly = msgTargetNode.GetAttribute("Assembly");
-			Location = msgTargetNode.GetAttribute("Location");
+			if (msgTargetNode.HasAttribute("Location"))
+				Location = msgTargetNode.GetAttribute("Location");
 			URI = msgTargetNode.GetAttribute("URI");
-			HasReturnParams = msgTargetNode.GetAttribute("HasReturnParams");
+			if (msgTargetNode.HasAttribute("HasReturnParams"))
+				HasReturnParams = msgTargetNode.GetAttribute("HasReturnParams");
 			XPathExpression = msgTargetNode.GetAttribute("XPathExpression");
-			CacheTarget = msgTargetNode.GetAttribute("CacheTarget");
+			if (msgTargetNode.HasAttribute("CacheTarget"))
+				CacheTarget = msgTargetNode.GetAttribute("CacheTarget");
 			FactoryId = msgTargetNode.GetAttribute("FactoryId");
 			CodebaseKey = msgTargetNode.GetAttribute("Codebase");
 
@@ -269,7 +272,7 @@ namespace Sage.Messaging
 				FormatIfValid("Location='{0}' ", _Location, ref sb);
 				FormatIfValid("URI='{0}' ", _URI, ref sb);
 				FormatIfValid("HasReturnParams='{0}' ", _HasReturnParams, ref sb);
-				FormatIfValid("XPathExpression='{0}' ", _XPathExpression, ref sb);
+				FormatIfValid("XPathExpression='{0}' ", Sage.Xml.XmlStringEscape.Escape(_XPathExpression), ref sb);
 				FormatIfValid("CacheTarget='{0}' ", _CacheTarget, ref sb);
 				FormatIfValid("FactoryId='{0}' ", _FactoryId, ref sb);
 				FormatIfValid("Codebase='{0}' ", _Codebase, ref sb);
@@ -439,7 +442,7 @@ namespace Sage.Messaging
 			{
 				string k = keys[i];
 				string v = _xmlExtender.Attributes[k];
-				sb.AppendFormat("{0}='{1}' ", k, v);
+				sb.AppendFormat("{0}='{1}' ", k, Sage.Xml.XmlStringEscape.Escape(v));
 			}
 		}
 

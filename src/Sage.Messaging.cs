@@ -278,7 +278,6 @@ namespace Sage.Messaging
       catch (Exception e)
       {
         Sage.Diagnostics.EventLogger.LogException(e);
-        throw;
       }
     }
 

@@ -33,18 +33,18 @@ namespace Sage.Messaging
 			get { return Attributes[attrName]; }
 			set { Attributes[attrName] = value; }
 		}
-		internal StringDictionary Attributes
+		internal NameValueCollection Attributes
 		{
 			get
 			{
 				if (_attributes == null)
-					_attributes = new StringDictionary();
+					_attributes = new NameValueCollection();
 				return _attributes;
 			}
 		}
 		#region Private 
 
-		private StringDictionary _attributes;
+		private NameValueCollection _attributes;
 		private string _innerXml;
 
 		#endregion

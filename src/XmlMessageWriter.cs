@@ -54,16 +54,22 @@ namespace Sage.Messaging
 				new XmlTextWriter(storageLocation, System.Text.Encoding.UTF8);
 			worker.Formatting = System.Xml.Formatting.Indented;
 
-			// write out the prolog
-			worker.WriteStartDocument();
+			try
+			{
+				// write out the prolog
+				worker.WriteStartDocument();
 
-			// write the payload
-			WriteMessage(worker, messageTypeDescriptor, arguments);
+				// write the payload
+				WriteMessage(worker, messageTypeDescriptor, arguments);
 
-			// write out the epilogue
-			worker.WriteEndDocument();
-			worker.Flush();
-			worker.Close();
+				// write out the epilogue
+				worker.WriteEndDocument();
+				worker.Flush();
+			}
+			finally
+			{
+				worker.Close();
+			}
 		}
 
 		protected virtual void WriteMessage(

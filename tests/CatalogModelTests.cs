@@ -27,13 +27,22 @@ namespace Sage.Messaging.Tests
 			Assert.Equal("N.T", target.QualifiedTypeName);
 			Assert.Equal("me", ((IXmlExtender)target)["Owner"]);
 			Assert.Equal("<Setting Name=\"x\" />", ((IXmlExtender)target).InnerXml);
-			Assert.Contains("owner='me' ><Setting Name=\"x\" /></TargetComponent>", messages.Xml);
+			Assert.Contains("Owner='me' ><Setting Name=\"x\" /></TargetComponent>", messages.Xml);
 			Assert.Equal(3, messages.Item(1).RoutingCatalogTargets.Count);
 
 			messages.Item(1).RoutingCatalogTargets.Remove("R1");
 			messages.Remove("A");
 			Assert.Null(messages.Find("A"));
 			Assert.Equal(2, ((IRoutingCatalogMessages)new RoutingCatalogMessages(messages.Xml)).Find("B").RoutingCatalogTargets.Count);
+
+			messages = new RoutingCatalogMessages(Catalogs.Message("C",
+				"<TargetComponent TargetId='T' ExecutionEnvironment='managed' QualifiedTypeName='N.T' Assembly='A.dll' XPathExpression=\"//Item[@Kind='a' and @N &lt; 2]\" />"));
+			target = messages.Find("C").RoutingCatalogTargets.Find("T");
+			Assert.Equal("local", target.Location);
+			Assert.Equal("false", target.HasReturnParams);
+			Assert.Equal("false", target.CacheTarget);
+			target = ((IRoutingCatalogMessages)new RoutingCatalogMessages(messages.Xml)).Find("C").RoutingCatalogTargets.Find("T");
+			Assert.Equal("//Item[@Kind='a' and @N < 2]", target.XPathExpression);
 		}
 
 		[Fact]
@@ -67,6 +76,9 @@ namespace Sage.Messaging.Tests
 				persist.Save();
 				persist.SaveTo(Path.Combine(folder.Path, "copy.xml"));
 				Assert.Equal(2, ((IRoutingCatalog)new MessageRoutingCatalog(Path.Combine(folder.Path, "copy.xml"))).RoutingCatalogMessages.Count);
+				MessageRoutingCatalog byDefault = new MessageRoutingCatalog();
+				((IRoutingCatalogPersist)byDefault).FileName = Path.Combine(folder.Path, "copy.xml");
+				Assert.Equal(2, ((IRoutingCatalog)byDefault).RoutingCatalogMessages.Count);
 
 				IRoutingCatalog merged = new MessageRoutingCatalog(persist.FileName);
 				persist.CreateFile(Path.Combine(folder.Path, "empty.xml"));

@@ -16,9 +16,14 @@ namespace Sage.Messaging.Tests
 			mtd["Kind"] = "a";
 			((IXmlExtender)mtd).InnerXml = "<Item>1</Item>";
 
-			Assert.Equal("<MessageTypeDescriptor MessageId='Save&amp;Close' LastSender='editor' Originator='user' MustHaveTarget='true' OriginationTime='t1' SentTime='t2' kind='a' ><Item>1</Item></MessageTypeDescriptor>", mtd.Xml);
+			Assert.Equal("<MessageTypeDescriptor MessageId='Save&amp;Close' LastSender='editor' Originator='user' MustHaveTarget='true' OriginationTime='t1' SentTime='t2' Kind='a' ><Item>1</Item></MessageTypeDescriptor>", mtd.Xml);
 			Assert.Equal("<Item>1</Item>", mtd.ExtendedXml);
 			Assert.Throws<MessageTypeDescriptorParseException>(() => mtd["MessageId"] = "other");
+
+			mtd.Xml = "<MessageTypeDescriptor MessageId='M' Kind='b' />";
+			mtd.Xml = "<MessageTypeDescriptor MessageId='M' Kind='&lt;c&apos;s &amp; d&gt;' />";
+			Assert.Equal("<c's & d>", mtd["Kind"]);
+			Assert.Contains(" Kind='&lt;c&apos;s &amp; d&gt;' />", mtd.Xml);
 		}
 
 		[Fact]

@@ -56,7 +56,9 @@ namespace Sage.Messaging.Tests
 		public void ReturnParamsReadAndWriteXml()
 		{
 			ReturnParam param = new ReturnParam();
-			param.Xml = "<ReturnParam Name=\"Html\" Type=\"xml\">text</ReturnParam>";
+			param.Xml = "<ReturnParam Name=\"Html\" Type=\"xml\">a &lt; b &amp; c</ReturnParam>";
+			Assert.Equal("<ReturnParam Name=\"Html\" Type=\"xml\">a &lt; b &amp; c</ReturnParam>", param.Xml);
+			Assert.Equal("a < b & c", param.Text);
 			param.Value = "<b>bold</b>";
 			Assert.Equal("Html", param.Name);
 			Assert.Equal("bold", param.Text);
@@ -64,11 +66,11 @@ namespace Sage.Messaging.Tests
 
 			ReturnParams parameters = new ReturnParams();
 			Assert.Equal("", parameters.Xml);
-			parameters.Xml = "<ReturnParams><ReturnParam Name='a' Type='string'>1</ReturnParam><ReturnParam Name='b' Type='int'>2</ReturnParam></ReturnParams>";
+			parameters.Xml = "<ReturnParams><ReturnParam Name='a' Type='string'>1 &amp; 2</ReturnParam><ReturnParam Name='b' Type='int'>2</ReturnParam></ReturnParams>";
 			Assert.Equal(2, parameters.Count);
 			Assert.Equal("int", ((ReturnParam)parameters.Find("b")).Type);
 			parameters.Add(param);
-			Assert.Equal("<ReturnParams><ReturnParam Name=\"a\" Type=\"string\">1</ReturnParam><ReturnParam Name=\"b\" Type=\"int\">2</ReturnParam><ReturnParam Name=\"Html\" Type=\"xml\"><b>bold</b></ReturnParam></ReturnParams>", parameters.Xml);
+			Assert.Equal("<ReturnParams><ReturnParam Name=\"a\" Type=\"string\">1 &amp; 2</ReturnParam><ReturnParam Name=\"b\" Type=\"int\">2</ReturnParam><ReturnParam Name=\"Html\" Type=\"xml\"><b>bold</b></ReturnParam></ReturnParams>", parameters.Xml);
 		}
 	}
 }
