@@ -13,12 +13,12 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = folder.Write("catalog.xml", Catalogs.Message("Job1",
+				string file = folder.Write("catalog.xml", Catalogs.Message("Greet",
 					Catalogs.Target("Echo", typeof(EchoTarget)),
 					Catalogs.Target("Thrower", typeof(ThrowingTarget), "HasReturnParams='false' CacheTarget='false'")));
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(file);
 
-				MessageResponseCollection responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job1"), "hello"));
+				MessageResponseCollection responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Greet"), "hello"));
 
 				Assert.Equal(2, responses.Count);
 				Assert.NotNull(responses.Successes.Find("Echo"));
@@ -47,12 +47,12 @@ namespace Sage.Messaging.Tests
 			File.Delete(file);
 			try
 			{
-				Assert.Equal(0, new MessageResponseCollection(MessageBoardFactory.Make().SendMessage(Catalogs.Descriptor("Job2"), null)).Count);
+				Assert.Equal(0, new MessageResponseCollection(MessageBoardFactory.Make().SendMessage(Catalogs.Descriptor("DefaultCatalogMessage"), null)).Count);
 				Assert.Equal("<MessageTargets />", XmlRoot(File.ReadAllText(file)));
 
-				File.WriteAllText(file, Catalogs.Message("Job2", Catalogs.Target("Echo", typeof(EchoTarget))));
+				File.WriteAllText(file, Catalogs.Message("DefaultCatalogMessage", Catalogs.Target("Echo", typeof(EchoTarget))));
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromDefaultCatalogFile();
-				Assert.Equal(1, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job2"), "x")).SuccessCount);
+				Assert.Equal(1, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("DefaultCatalogMessage"), "x")).SuccessCount);
 			}
 			finally
 			{
@@ -65,13 +65,13 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				folder.Write("a.xml", Catalogs.Message("Job3", Catalogs.Target("T1", typeof(EchoTarget))));
-				folder.Write("b.xml", Catalogs.Message("Job3", Catalogs.Target("T1", typeof(EchoTarget)), Catalogs.Target("T2", typeof(EchoTarget))));
+				folder.Write("a.xml", Catalogs.Message("Merged", Catalogs.Target("T1", typeof(EchoTarget))));
+				folder.Write("b.xml", Catalogs.Message("Merged", Catalogs.Target("T1", typeof(EchoTarget)), Catalogs.Target("T2", typeof(EchoTarget))));
 				folder.Write("c.xml", Catalogs.Message("Other", Catalogs.Target("T3", typeof(EchoTarget))));
-				folder.Write("ignored.txt", Catalogs.Message("Job3", Catalogs.Target("T4", typeof(EchoTarget))));
+				folder.Write("ignored.txt", Catalogs.Message("Merged", Catalogs.Target("T4", typeof(EchoTarget))));
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFolder(folder.Path);
 
-				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job3"), "x"));
+				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Merged"), "x"));
 				Assert.Equal(2, ((MessageResponseCollection)responses).Count);
 				Assert.NotNull(responses.Find("T1"));
 				Assert.NotNull(responses.Find("T2"));
@@ -88,11 +88,11 @@ namespace Sage.Messaging.Tests
 			using (TempFolder folder = new TempFolder())
 			using (DES des = DES.Create())
 			{
-				byte[] plain = Encoding.UTF8.GetBytes(Catalogs.Message("Job4", Catalogs.Target("Echo", typeof(EchoTarget))));
+				byte[] plain = Encoding.UTF8.GetBytes(Catalogs.Message("Encrypted", Catalogs.Target("Echo", typeof(EchoTarget))));
 				File.WriteAllBytes(Path.Combine(folder.Path, "catalog.enc"), des.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length));
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFolder(folder.Path, "*.enc", key);
 
-				Assert.Equal(1, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job4"), "x")).SuccessCount);
+				Assert.Equal(1, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Encrypted"), "x")).SuccessCount);
 			}
 		}
 
@@ -106,14 +106,14 @@ namespace Sage.Messaging.Tests
 			target.Assembly = Catalogs.TestAssembly;
 			target.HasReturnParams = "true";
 			IRoutingCatalogMessage message = new RoutingCatalogMessage();
-			message.MessageId = "Job5";
+			message.MessageId = "FromModel";
 			message.RoutingCatalogTargets.Add(target);
 			IRoutingCatalogMessages messages = new RoutingCatalogMessages();
 			messages.Add(message);
 
 			IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromRoutingCatalogMessages(messages);
 
-			Assert.NotNull(((IMessageResponses)new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job5"), "x"))).Find("Echo"));
+			Assert.NotNull(((IMessageResponses)new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("FromModel"), "x"))).Find("Echo"));
 		}
 
 		[Fact]
@@ -121,12 +121,12 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Job6",
+				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Kinds",
 					Catalogs.Target("Filtered", typeof(EchoTarget), "HasReturnParams='true' CacheTarget='false' XPathExpression='/MessageTypeDescriptor[@Kind=\"a\"]'"),
 					Catalogs.Target("All", typeof(EchoTarget)))));
 
-				IMessageResponses kindA = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job6", "Kind='a'"), "x"));
-				IMessageResponses kindB = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job6", "Kind='b'"), "x"));
+				IMessageResponses kindA = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Kinds", "Kind='a'"), "x"));
+				IMessageResponses kindB = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Kinds", "Kind='b'"), "x"));
 
 				Assert.NotNull(kindA.Find("Filtered"));
 				Assert.Null(kindB.Find("Filtered"));
@@ -142,11 +142,11 @@ namespace Sage.Messaging.Tests
 			using (TempFolder folder = new TempFolder())
 			{
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml",
-					Catalogs.Message("Job7", Catalogs.Target("Counter", typeof(CountingTarget), "HasReturnParams='false' CacheTarget='" + cacheTarget + "'"))));
+					Catalogs.Message("Counted", Catalogs.Target("Counter", typeof(CountingTarget), "HasReturnParams='false' CacheTarget='" + cacheTarget + "'"))));
 				CountingTarget.Instances = 0;
 
-				board.SendMessage(Catalogs.Descriptor("Job7"), null);
-				board.SendMessage(Catalogs.Descriptor("Job7"), null);
+				board.SendMessage(Catalogs.Descriptor("Counted"), null);
+				board.SendMessage(Catalogs.Descriptor("Counted"), null);
 
 				Assert.Equal(instances, CountingTarget.Instances);
 			}
@@ -157,10 +157,10 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Job8",
+				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Made",
 					"<TargetComponent TargetId='Made' ExecutionEnvironment='managed' Location='local' QualifiedTypeName='No.Such.Type' Assembly='none.dll' HasReturnParams='true' CacheTarget='false' FactoryId='TestTargetFactory' />")));
 
-				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job8"), "made"));
+				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Made"), "made"));
 
 				Assert.Equal("made", EchoTarget.EchoedBy(responses, "Made"));
 			}

@@ -23,20 +23,20 @@ namespace Sage.Messaging.Tests
 		{
 			IMessageBoard board = EmptyBoard();
 			RecordingTarget first = new RecordingTarget(), second = new RecordingTarget();
-			board.TargetCache.AddRunningTarget("Job12", first);
-			board.TargetCache.AddRunningTarget("Job12", second);
+			board.TargetCache.AddRunningTarget("Running", first);
+			board.TargetCache.AddRunningTarget("Running", second);
 
-			Assert.Equal(2, Count(board, "Job12"));
+			Assert.Equal(2, Count(board, "Running"));
 			Assert.Equal(0, Count(board, "Other"));
 			Assert.Equal(1, first.Received);
 
-			board.TargetCache.RemoveRunningTarget("Job12", first);
-			Assert.Equal(1, Count(board, "Job12"));
-			board.TargetCache.RemoveRunningTargets("Job12");
-			Assert.Equal(0, Count(board, "Job12"));
+			board.TargetCache.RemoveRunningTarget("Running", first);
+			Assert.Equal(1, Count(board, "Running"));
+			board.TargetCache.RemoveRunningTargets("Running");
+			Assert.Equal(0, Count(board, "Running"));
 			Assert.Equal(2, second.Received);
 
-			Assert.Throws<InvalidCastException>(() => board.TargetCache.AddRunningTarget("Job12", "no target"));
+			Assert.Throws<InvalidCastException>(() => board.TargetCache.AddRunningTarget("Running", "no target"));
 		}
 
 		[Fact]
@@ -47,13 +47,13 @@ namespace Sage.Messaging.Tests
 			board.TargetCache.AddUniversalTarget(first);
 			board.TargetCache.AddUniversalTarget(second);
 
-			Assert.Equal(2, Count(board, "Job13"));
+			Assert.Equal(2, Count(board, "Universal"));
 			Assert.Equal(2, Count(board, "Other"));
 
 			board.TargetCache.RemoveUniversalTarget(first);
-			Assert.Equal(1, Count(board, "Job13"));
+			Assert.Equal(1, Count(board, "Universal"));
 			board.TargetCache.RemoveUniversalTargets();
-			Assert.Equal(0, Count(board, "Job13"));
+			Assert.Equal(0, Count(board, "Universal"));
 			Assert.Equal(2, first.Received);
 		}
 
@@ -63,29 +63,29 @@ namespace Sage.Messaging.Tests
 			IMessageBoard board = EmptyBoard();
 			Handler handler = new Handler();
 			MessageTargetDispatcher dispatcher = new MessageTargetDispatcher(board);
-			dispatcher.RegisterMessageTargetDelegate("Job14", handler, "OnMessage");
-			dispatcher.RegisterMessageTargetWithReturnDelegate("Job14", handler, "OnMessageWithReturn");
+			dispatcher.RegisterMessageTargetDelegate("Dispatched", handler, "OnMessage");
+			dispatcher.RegisterMessageTargetWithReturnDelegate("Dispatched", handler, "OnMessageWithReturn");
 
-			IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job14"), "arg"));
+			IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Dispatched"), "arg"));
 			Assert.Equal(new[] { "OnMessage arg" }, handler.Calls.ToArray());
 			Assert.NotNull(responses.Find("Handler"));
 
-			dispatcher.UnRegisterMessageTargetWithReturnDelegate("Job14", handler, "OnMessageWithReturn");
-			dispatcher.UnRegisterMessageTargetDelegate("Job14", new Handler(), "OnMessage");
-			Assert.Equal(1, Count(board, "Job14"));
-			dispatcher.UnRegisterMessageTargetDelegate("Job14", handler, "OnMessage");
-			Assert.Equal(0, Count(board, "Job14"));
+			dispatcher.UnRegisterMessageTargetWithReturnDelegate("Dispatched", handler, "OnMessageWithReturn");
+			dispatcher.UnRegisterMessageTargetDelegate("Dispatched", new Handler(), "OnMessage");
+			Assert.Equal(1, Count(board, "Dispatched"));
+			dispatcher.UnRegisterMessageTargetDelegate("Dispatched", handler, "OnMessage");
+			Assert.Equal(0, Count(board, "Dispatched"));
 
-			dispatcher.RegisterMessageTargetDelegate("Job14", handler, "OnMessage");
-			dispatcher.RegisterMessageTargetWithReturnDelegate("Job14", handler, "OnMessageWithReturn");
+			dispatcher.RegisterMessageTargetDelegate("Dispatched", handler, "OnMessage");
+			dispatcher.RegisterMessageTargetWithReturnDelegate("Dispatched", handler, "OnMessageWithReturn");
 			dispatcher.UnRegisterAll();
-			Assert.Equal(0, Count(board, "Job14"));
+			Assert.Equal(0, Count(board, "Dispatched"));
 
-			dispatcher.RegisterMessageTargetDelegate("Job14", handler, "OnMessage");
+			dispatcher.RegisterMessageTargetDelegate("Dispatched", handler, "OnMessage");
 			dispatcher.Dispose();
-			Assert.Equal(0, Count(board, "Job14"));
+			Assert.Equal(0, Count(board, "Dispatched"));
 
-			MessageTargetDelegator delegator = new MessageTargetDelegator("Job14");
+			MessageTargetDelegator delegator = new MessageTargetDelegator("Dispatched");
 			delegator.MessageRecieved += handler.OnMessage;
 			Assert.Throws<InvalidOperationException>(() => delegator.MessageRecieved += handler.OnMessage);
 		}
@@ -96,8 +96,8 @@ namespace Sage.Messaging.Tests
 			IMessageBoard board = EmptyBoard();
 			MessageTargetDispatcherCollection dispatchers = new MessageTargetDispatcherCollection();
 			MessageTargetDispatcher first = new MessageTargetDispatcher(board), second = new MessageTargetDispatcher(board);
-			first.RegisterMessageTargetDelegate("Job15", new Handler(), "OnMessage");
-			second.RegisterMessageTargetDelegate("Job15", new Handler(), "OnMessage");
+			first.RegisterMessageTargetDelegate("Collected", new Handler(), "OnMessage");
+			second.RegisterMessageTargetDelegate("Collected", new Handler(), "OnMessage");
 			dispatchers.Add("first", first);
 			dispatchers.Add("second", second);
 
@@ -105,10 +105,10 @@ namespace Sage.Messaging.Tests
 			Assert.Same(second, dispatchers["second"]);
 			dispatchers.Remove("first");
 			Assert.False(dispatchers.Contains("first"));
-			Assert.Equal(1, Count(board, "Job15"));
+			Assert.Equal(1, Count(board, "Collected"));
 			dispatchers.RemoveAll();
 			Assert.Equal(0, dispatchers.Count);
-			Assert.Equal(0, Count(board, "Job15"));
+			Assert.Equal(0, Count(board, "Collected"));
 
 			List<string> log = new List<string>();
 			TraceListener listener = new RecordingListener(log);
@@ -130,10 +130,10 @@ namespace Sage.Messaging.Tests
 		public void PostMessageHandsTheResponsesToTheCallerFromAPoolThread()
 		{
 			IMessageBoard board = EmptyBoard();
-			board.TargetCache.AddRunningTarget("Job16", new RecordingTarget());
+			board.TargetCache.AddRunningTarget("Posted", new RecordingTarget());
 			RecordingPostMessageReturn postReturn = new RecordingPostMessageReturn();
 
-			board.PostMessage(Catalogs.Descriptor("Job16"), null, postReturn);
+			board.PostMessage(Catalogs.Descriptor("Posted"), null, postReturn);
 
 			Assert.True(postReturn.Done.WaitOne(TimeSpan.FromSeconds(10)));
 			Assert.Equal(1, new MessageResponseCollection(postReturn.Response).SuccessCount);
@@ -156,13 +156,13 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Job17",
+				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Disposed",
 					Catalogs.Target("Cached", typeof(DisposableTarget), "HasReturnParams='false' CacheTarget='true'"),
 					"<TargetComponent TargetId='Made' ExecutionEnvironment='managed' Location='local' QualifiedTypeName='No.Such.Type' Assembly='none.dll' HasReturnParams='true' CacheTarget='false' FactoryId='TestTargetFactory' />")));
 				DisposableTarget running = new DisposableTarget(), universal = new DisposableTarget();
-				board.TargetCache.AddRunningTarget("Job17", running);
+				board.TargetCache.AddRunningTarget("Disposed", running);
 				board.TargetCache.AddUniversalTarget(universal);
-				Assert.Equal(4, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job17"), null)).SuccessCount);
+				Assert.Equal(4, new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Disposed"), null)).SuccessCount);
 				DisposableTarget.Disposed = 0;
 				TestTargetFactory.Disposed = 0;
 

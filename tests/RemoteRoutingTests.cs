@@ -17,11 +17,11 @@ namespace Sage.Messaging.Tests
 				RemoteTarget target = new RemoteTarget();
 				string uri = server.Publish(target, "RemoteTarget");
 				Assert.StartsWith("tcp://127.0.0.1:", uri);
-				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Job9",
+				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("RemoteCall",
 					string.Format("<TargetComponent TargetId='Remote' ExecutionEnvironment='managed' Location='remote' URI='{0}' QualifiedTypeName='{1}' Assembly='{2}' HasReturnParams='{3}' CacheTarget='false' />",
 						uri, typeof(RemoteTarget).FullName, Catalogs.TestAssembly, hasReturnParams))));
 
-				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job9"), "x"));
+				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("RemoteCall"), "x"));
 
 				Assert.True(responses.Find("Remote") is SuccessResponse);
 				Assert.Equal(calledThrough, target.CalledThrough);
@@ -35,10 +35,10 @@ namespace Sage.Messaging.Tests
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("Job10",
+				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml", Catalogs.Message("ComCall",
 					"<TargetComponent TargetId='Com' ExecutionEnvironment='unmanaged' Location='" + location + "' QualifiedTypeName='Some.ProgId' Assembly='none' HasReturnParams='false' CacheTarget='false' />")));
 
-				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job10"), null));
+				IMessageResponses responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("ComCall"), null));
 
 				Assert.Contains(message, ((IErrorResponse)responses.Find("Com")).Message);
 			}
@@ -51,14 +51,14 @@ namespace Sage.Messaging.Tests
 			using (TempFolder folder = new TempFolder())
 			{
 				IRemoteObject published = (IRemoteObject)MessageBoardFactory.CreateMessageBoardFromCatalogFile(
-					folder.Write("catalog.xml", Catalogs.Message("Job11", Catalogs.Target("Echo", typeof(EchoTarget)))));
+					folder.Write("catalog.xml", Catalogs.Message("OverTheWire", Catalogs.Target("Echo", typeof(EchoTarget)))));
 				string uri = server.Publish(published.MarshalByRefObject, published.ObjectUri);
 				CountedChannelRegistrar.RegisterClient(uri);
 				try
 				{
 					IMessageBoard proxy = (IMessageBoard)Activator.GetObject(typeof(IMessageBoard), uri);
 
-					IMessageResponses responses = new MessageResponseCollection(proxy.SendMessage(Catalogs.Descriptor("Job11"), "over the wire"));
+					IMessageResponses responses = new MessageResponseCollection(proxy.SendMessage(Catalogs.Descriptor("OverTheWire"), "over the wire"));
 
 					Assert.Equal("over the wire", EchoTarget.EchoedBy(responses, "Echo"));
 				}

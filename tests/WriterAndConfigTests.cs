@@ -36,18 +36,18 @@ namespace Sage.Messaging.Tests
 			using (TempFolder folder = new TempFolder())
 			{
 				IMessageBoard board = MessageBoardFactory.CreateMessageBoardFromCatalogFile(folder.Write("catalog.xml",
-					Catalogs.Message("Job26", Catalogs.Target("Writer", typeof(XmlMessageWriterTarget)).Replace(Catalogs.TestAssembly, "Sage.LS1.Messaging.dll"))));
-				string[] before = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Job26_*.xml");
+					Catalogs.Message("Written", Catalogs.Target("Writer", typeof(XmlMessageWriterTarget)).Replace(Catalogs.TestAssembly, "Sage.LS1.Messaging.dll"))));
+				string[] before = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Written_*.xml");
 				Array.ForEach(before, File.Delete);
 
-				MessageResponseCollection responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Job26"), "<Data />"));
+				MessageResponseCollection responses = new MessageResponseCollection(board.SendMessage(Catalogs.Descriptor("Written"), "<Data />"));
 
 				Assert.Equal(1, responses.SuccessCount);
-				string[] written = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Job26_*.xml");
+				string[] written = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Written_*.xml");
 				Assert.Single(written);
 				Assert.Contains("<Argument SourceType=\"string\"><Data /></Argument>", File.ReadAllText(written[0]));
 				File.Delete(written[0]);
-				Assert.Contains("Status='failed'", new XmlMessageWriterTarget().ReceiveMessage("<MessageTypeDescriptor MessageId='../Job26' />", null));
+				Assert.Contains("Status='failed'", new XmlMessageWriterTarget().ReceiveMessage("<MessageTypeDescriptor MessageId='../Written' />", null));
 			}
 		}
 
