@@ -76,7 +76,7 @@ namespace Sage.Messaging
 		static public ISupportMessageBoardProxy[] GetSupportedMessageBoardProxies()
 		{
 			ISupportMessageBoardProxy[] proxies = null;
-			ArrayList arres = new ArrayList();
+			ArrayList proxyList = new ArrayList();
 			string[] configFiles = Directory.GetFiles(SupportedProxyFolderPath, "*.xml");
 			foreach (string file in configFiles)
 			{
@@ -85,14 +85,14 @@ namespace Sage.Messaging
 				foreach (TypeFactory factory in factories)
 				{
 					ISupportMessageBoardProxy proxy = (ISupportMessageBoardProxy)factory.GetLocalObject();
-					arres.Add(proxy);
+					proxyList.Add(proxy);
 				}
 			}
 
-			if (arres.Count > 0)
+			if (proxyList.Count > 0)
 			{
-				proxies = new ISupportMessageBoardProxy[arres.Count];
-				arres.CopyTo(proxies);
+				proxies = new ISupportMessageBoardProxy[proxyList.Count];
+				proxyList.CopyTo(proxies);
 			}
 
 			return proxies;

@@ -93,10 +93,10 @@ namespace Sage.Messaging
 		{
 			get
 			{
-				StringBuilder range = new StringBuilder();
+				StringBuilder xmlRetParam = new StringBuilder();
 
-				range.AppendFormat("<ReturnParam Name=\"{0}\" Type=\"{2}\">{1}</ReturnParam>", Name, Value, Type);
-				return range.ToString();
+				xmlRetParam.AppendFormat("<ReturnParam Name=\"{0}\" Type=\"{2}\">{1}</ReturnParam>", Name, Value, Type);
+				return xmlRetParam.ToString();
 			}
 			set
 			{

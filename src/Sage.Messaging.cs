@@ -46,10 +46,10 @@ namespace Sage.Messaging
       try
       {
         //Attempt to get the true COM object.
-        Type unmanagedTargetGuid = Type.GetTypeFromProgID(catTarget.QualifiedTypeName, true);
-        if (unmanagedTargetGuid != null)
+        Type unmanagedTargetType = Type.GetTypeFromProgID(catTarget.QualifiedTypeName, true);
+        if (unmanagedTargetType != null)
         {
-          objInst = Activator.CreateInstance(unmanagedTargetGuid);
+          objInst = Activator.CreateInstance(unmanagedTargetType);
         }
 
         //Check to make sure the COM object has been registered and the ProgID is correct in the catalog.
